@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Game.Core
+{
+    public enum GameState
+    {
+        None,
+        Run,
+        GameOver
+    }
+}

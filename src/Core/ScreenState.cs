@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Game.Core
+{
+    public enum ScreenState
+    {
+        Menu,
+        Main
+    }
+}
