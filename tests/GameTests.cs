@@ -8,7 +8,10 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test builds the scene through the start and runs its commands and frames.</summary>
+/// <summary>
+/// Each test builds the scene through the start and runs its commands and frames, from one seed: a
+/// level can stall where a large circle finds no place in view, as the game allows.
+/// </summary>
 public class GameTests
 {
     private readonly StringWriter _output = new StringWriter();
@@ -16,6 +19,7 @@ public class GameTests
     public GameTests()
     {
         Console.SetOut(_output);
+        UnityEngine.Random.InitState(1);
         Program.Build(480, 800);
     }
 
@@ -34,6 +38,12 @@ public class GameTests
     private static float Distance(Vector2 a, Vector3 b)
     {
         return (a - (Vector2) b).magnitude;
+    }
+
+    /// <summary>A circle's speed less its sprite's base speed: 230 for a radius of 0.8, 10 less for each 0.2 more.</summary>
+    private static float SpeedBonus(CircleGroundLine cg)
+    {
+        return cg._speed - (270 - 50 * cg.Radius);
     }
 
     private static void StartRun()
@@ -169,8 +179,11 @@ public class GameTests
     [Fact]
     public void CirclesChainInViewAndAreRecycledInTheSequenceOrder()
     {
+        Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
         Do("tap", "wait 3");
         Assert.Equal(21, GameManagers.inst.CircleCount);
+        // The camera is moved by hand here, so the ball, which would move it too, is hidden.
+        Player.inst._transform.gameObject.SetActive(false);
         var labels = new SortedDictionary<int, string>();
         Transform camera = Camera.main.transform;
         for (int pass = 0; pass < 200 && !labels.ContainsValue("Pluto"); pass++)
@@ -181,10 +194,12 @@ public class GameTests
                 labels[cg._idx] = cg._text;
                 Vector3 side = cg.GetCenterPoint() + new Vector3(Math.Sign(cg.GetCenterPoint().x) * cg.Radius, 0, 0);
                 Assert.InRange(Camera.main.WorldToViewportPoint(side).x, .06f, .94f);
+                Assert.InRange(SpeedBonus(cg), .09f, 55.01f);
                 if (i > 0)
                 {
                     Assert.Equal(cg.Radius + Circle(i - 1).Radius,
                         Distance(cg.GetCenterPoint(), Circle(i - 1).GetCenterPoint()), 3);
+                    Assert.True(SpeedBonus(cg) >= SpeedBonus(Circle(i - 1)) - .001f);
                 }
             }
 
@@ -197,7 +212,6 @@ public class GameTests
 
         Assert.Equal(new[] {"Mercury", "Venus", "Earth", "Mars", "Ceres", "Jupiter", "Saturn", "Uranus", "Neptune", "Pluto"},
             labels.Values.Where(text => !string.IsNullOrEmpty(text)));
-        Assert.True(Circle(20)._speed > 0);
     }
 
     [Fact]

@@ -175,7 +175,12 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static readonly System.Random _random = new System.Random();
+        private static System.Random _random = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            _random = new System.Random(seed);
+        }
 
         /// <summary>The upper bound is excluded.</summary>
         public static int Range(int min, int max)

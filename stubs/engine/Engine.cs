@@ -23,11 +23,9 @@ namespace engine.pools
 
         private readonly Stack<GameObject> _free = new Stack<GameObject>();
         private readonly GameObject _prefab;
-        public readonly string name;
 
         public GameObjectPool(string name, GameObject prefab)
         {
-            this.name = name;
             _prefab = prefab;
         }
 
