@@ -91,7 +91,7 @@ public static class Program
                 Frame();
                 break;
             case "click" when words.Length == 2:
-                GButton button = Buttons().FirstOrDefault(b => b.name == words[1]);
+                GButton button = OnStage().OfType<GButton>().FirstOrDefault(b => b.name == words[1]);
                 if (button == null)
                 {
                     return "no visible button " + words[1];
@@ -118,11 +118,10 @@ public static class Program
         return ScreenLine();
     }
 
-    /// <summary>The buttons on screen.</summary>
-    public static IEnumerable<GButton> Buttons()
+    /// <summary>The UI objects on screen, in every panel's view.</summary>
+    private static IEnumerable<GObject> OnStage()
     {
-        return Object.FindObjectsOfType<UIPanel>().SelectMany(panel => All(panel.ui))
-            .OfType<GButton>().Where(button => button.onStage);
+        return Object.FindObjectsOfType<UIPanel>().SelectMany(panel => All(panel.ui)).Where(ui => ui.onStage);
     }
 
     private static IEnumerable<GObject> All(GObject view)
@@ -133,9 +132,7 @@ public static class Program
     /// <summary>The views and dialogs on screen.</summary>
     public static string Views()
     {
-        var views = Object.FindObjectsOfType<UIPanel>().SelectMany(panel => All(panel.ui))
-            .Where(view => view is GComponent && view.onStage).Select(view => view.name);
-        return string.Join("+", views);
+        return string.Join("+", OnStage().OfType<GComponent>().Select(view => view.name));
     }
 
     public static string ScreenLine()
