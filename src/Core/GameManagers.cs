@@ -410,9 +410,7 @@ namespace Assets.Scripts.Game.Core
         /// </summary>
         private float GetSpeedMap(string cirlceSpriteName)
         {
-            float speedPlus = 0f;
-
-            speedPlus = _speedMaps[cirlceSpriteName];
+            float speedPlus = _speedMaps[cirlceSpriteName];
             _speedTotal += .1f;
             if (_speedTotal >= 55)
             {
@@ -728,7 +726,7 @@ namespace Assets.Scripts.Game.Core
             int idx = _circleList.Count;
             CircleGroundLine prex = _circleList[idx - 1];
             float circleRadius = prex.Radius;
-            Vector2 center = (Vector2) prex.GetCenterPoint();
+            Vector2 center = prex.GetCenterPoint();
 
             //计算创建点
             //1.获取前一个星球的中心点，前一个的 半径
@@ -741,11 +739,9 @@ namespace Assets.Scripts.Game.Core
             float randx = Random.Range(-.7f, .7f);
             Vector2 dir = new Vector2(randx, 1).normalized;
 
-            float radius = curCircleRadius;
-            pos = center;
             // Example: previous radius 2, new radius 1.5 and randx 0 put the new center 3.5 units
             // straight above the previous one.
-            pos = pos + dir * (circleRadius + radius);
+            pos = center + dir * (circleRadius + curCircleRadius);
             target = pos;
 
             // The view test uses the edge on the side away from x = 0, one own radius beyond the
@@ -759,7 +755,7 @@ namespace Assets.Scripts.Game.Core
                 target.x = target.x - curCircleRadius;
             }
 
-            Vector2 t_v = _mainCamera.WorldToViewportPoint((Vector3) target);
+            Vector2 t_v = _mainCamera.WorldToViewportPoint(target);
             if (t_v.x >= 0.06 && t_v.x <= 0.94)
             {
                 checkView = true;
@@ -931,7 +927,7 @@ namespace Assets.Scripts.Game.Core
         public void GoHome()
         {
             Time.timeScale = 1;
-            Assets.Scripts.Game.UI.MenuUI.inst.ShowUI();
+            MenuUI.inst.ShowUI();
             Player.inst.InitStartGamePos();
             MenuStartBg.inst.Home();
             _screenState = ScreenState.Menu;
@@ -1005,8 +1001,7 @@ namespace Assets.Scripts.Game.Core
             cm_pos.y = cg_pos.y;
             _mainCamera.transform.position = cm_pos;
             //更新镜头大小
-            float _startCameraOrtho = GetInitCameraOrthoSize();
-            _mainCamera.orthographicSize = _startCameraOrtho;
+            _mainCamera.orthographicSize = GetInitCameraOrthoSize();
 
             Timers.inst.Add(.3f, 1, (object e) => { SwitchMainToRun(); });
         }
@@ -1049,8 +1044,7 @@ namespace Assets.Scripts.Game.Core
             cm_pos.y = cg_pos.y + t_cg.Radius;
             _mainCamera.transform.position = cm_pos;
             //更新镜头大小
-            float _startCameraOrtho = GetInitCameraOrthoSize();
-            _mainCamera.orthographicSize = _startCameraOrtho;
+            _mainCamera.orthographicSize = GetInitCameraOrthoSize();
 
             Timers.inst.Add(.3f, 1, (object e) => { SwitchMainToRun(); });
         }
