@@ -659,7 +659,7 @@ namespace Assets.Scripts.Game.Core
         /// <summary>
         /// Returns 0 both for the first circle and for one not in the list.
         /// </summary>
-        public int GetCircleByIndex(CircleGroundLine cg)
+        public int GetCircleIndex(CircleGroundLine cg)
         {
             int idx = 0;
             for (int i = 0; i < _circleList.Count; i++)
@@ -712,14 +712,14 @@ namespace Assets.Scripts.Game.Core
         private void CreateMoreCircle()
         {
             CircleData circleData = GetNextInitCircleData(_lastCreateCircleIndex);
-            bool AddTofrom = false;
+            bool isRandCircleData = false;
 
             // This covers indexes past the end of the queued sequence, including one
             // InitAllCircleList has not queued yet. A random small circle is used, and the index
             // still advances once it is placed.
             if (circleData == null)
             {
-                AddTofrom = true;
+                isRandCircleData = true;
                 circleData = GetRandCircleData();
             }
 
@@ -783,7 +783,7 @@ namespace Assets.Scripts.Game.Core
                 ///回收
                 circleData.Free();
             }
-            else if (AddTofrom)
+            else if (isRandCircleData)
             {
                 CircleData.Put(circleData);
             }
